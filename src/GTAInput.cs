@@ -147,17 +147,13 @@ namespace TalviDex
             return result;
         }
         /// <summary>
-        /// Keys that were never loaded throw KeyNotFoundException on lookup here, and it is
-        /// swallowed, so no flag is created for them.
+        /// Keys that were never loaded have no flag, and none is created for them.
         /// </summary>
         public void SetKeyDown(Keys key)
         {
-            try
+            if( keyDownMap.ContainsKey( key ) )
             {
                 keyDownMap[ key ] = true;
-            }
-            catch( KeyNotFoundException )
-            {
             }
         }
         /// <summary>
@@ -166,12 +162,9 @@ namespace TalviDex
         /// </summary>
         public void SetKeyUp(Keys key)
         {
-            try
+            if( keyDownMap.ContainsKey( key ) )
             {
                 keyDownMap[ key ] = false;
-            }
-            catch( KeyNotFoundException )
-            {
             }
         }
     }
