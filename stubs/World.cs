@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace GTA
 {
-    public enum VehicleSeat { Driver, RightFront }
+    public enum VehicleSeat { Driver }
     public enum Bone { LeftHand, RightHand }
     public enum Weapon { Unarmed, Melee_BaseballBat }
     public enum AnimationFlags { None, Unknown06 }
