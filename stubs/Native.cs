@@ -9,7 +9,7 @@ namespace GTA.Native
 
         public static void Call(string name, params object[] arguments)
         {
-            Host.Log("native", name, string.Join(" ", arguments));
+            Host.Log("native " + name, arguments);
         }
 
         public static T Call<T>(string name, params object[] arguments)

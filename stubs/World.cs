@@ -183,16 +183,19 @@ namespace GTA
             startTime = Host.Time;
         }
 
+        private bool isCurrent(AnimationSet set, string animation)
+        {
+            return set.Name == setName && animation == name;
+        }
+
         public float GetCurrentAnimationTime(AnimationSet set, string animation)
         {
-            if (set.Name != setName || animation != name)
-                return 0f;
-            return (Host.Time - startTime) / (float)Length;
+            return isCurrent(set, animation) ? (Host.Time - startTime) / (float)Length : 0f;
         }
 
         public bool isPlaying(AnimationSet set, string animation)
         {
-            return set.Name == setName && animation == name && Host.Time - startTime < Length;
+            return isCurrent(set, animation) && Host.Time - startTime < Length;
         }
     }
 
