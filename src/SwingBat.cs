@@ -471,14 +471,14 @@ namespace TalviDex
 
         /// <summary>
         /// Runs when the ped leaves the vehicle. The cinematic and headlight buttons are restored
-        /// only when the settings do not keep them disabled.
+        /// when the settings disabled them while riding.
         /// </summary>
         private void clearCompletely()
         {
             clearSwingData();
             bikeReady = false;
             chargerTimer.Stop();
-            if (!disableCiniAndHL)
+            if (disableCiniAndHL)
             {
                 Function.Call("SET_CINEMATIC_BUTTON_ENABLED", 1);
                 // Headlight suppression is applied only in the two episodes checked here, matching

@@ -194,10 +194,10 @@ namespace TalviDex.Tests
         }
 
         [Theory]
-        [InlineData("False", GameEpisode.TBOGT, true, true)]
-        [InlineData("False", GameEpisode.Base, true, false)]
-        [InlineData("True", GameEpisode.TLAD, false, false)]
-        public void LeavingRestoresTheButtonsUnlessTheSettingKeepsThemOff(string disable, GameEpisode episode, bool cinematic, bool headlights)
+        [InlineData("True", GameEpisode.TBOGT, true, true)]
+        [InlineData("True", GameEpisode.Base, true, false)]
+        [InlineData("False", GameEpisode.TLAD, false, false)]
+        public void LeavingRestoresTheButtonsTheSettingTurnedOff(string disable, GameEpisode episode, bool cinematic, bool headlights)
         {
             Game.CurrentEpisode = episode;
             Load("DisableCinematicAndHeadLightButton=" + disable);
