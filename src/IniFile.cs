@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Text;
 using GTA;
@@ -41,7 +42,8 @@ namespace TalviDex
             {
                 // A missing key reads as "", so float.Parse throws FormatException, and the method
                 // logs and returns false. The ref value is only assigned when parsing succeeds.
-                value = float.Parse( IniReadValue( section, key ) );
+                // The decimal point is always a dot, whatever the locale.
+                value = float.Parse( IniReadValue( section, key ), CultureInfo.InvariantCulture );
             }
             catch(ArgumentNullException)
             {

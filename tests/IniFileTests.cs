@@ -1,4 +1,6 @@
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using Xunit;
 
 namespace TalviDex.Tests
@@ -20,7 +22,17 @@ namespace TalviDex.Tests
             bool onFire = false;
 
             Assert.True(ini.GetValueFromIni(ref time, "Settings", "TimeToCharge"));
-            Assert.True(ini.GetValueFromIni(ref scale, "Settings", "Scale"));
+            // A dotted decimal reads the same where the locale uses a decimal comma.
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.True(ini.GetValueFromIni(ref scale, "Settings", "Scale"));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
             Assert.True(ini.GetValueFromIni(ref onFire, "Settings", "SetPedsOnFire"));
             Assert.Equal(1500, time);
             Assert.Equal(2.5f, scale);
