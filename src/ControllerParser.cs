@@ -178,12 +178,13 @@ namespace TalviDex
                    potentialKey = potentialKey.ToUpper();
                 }
                 // KeysConverter also accepts combined names such as "Ctrl+A", which give a Keys
-                // value with modifier bits set. Only NotSupportedException is caught, so a null
-                // input throws NullReferenceException to the caller.
+                // value with modifier bits set. An unknown name throws ArgumentException or
+                // FormatException, caught below; a null input throws NullReferenceException to
+                // the caller.
                 object o = kc.ConvertFromString( potentialKey );
                 key = (Keys)o;
             }
-            catch(NotSupportedException)
+            catch(Exception e) when (e is NotSupportedException || e is ArgumentException || e is FormatException)
             {
                 Game.Console.Print("ControllerParsing: Keyboard button not recognised, " + potentialKey + ", NOT VALID!");
             }

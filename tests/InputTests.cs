@@ -72,6 +72,7 @@ namespace TalviDex.Tests
         {
             ini.IniWriteValue("Controls-Keyboard", "Swing", "Turbo");
 
+            Assert.Equal(Keys.None, new ControllerParser().StringToKeyboardKey("Turbo"));
             Assert.False(new GTAKeyboard().LoadKeys(ini, Action("Swing")));
             Assert.False(new GTAKeyboard().LoadKeys(ini, Action("Missing")));
             GTAKeyboard keyboard = new GTAKeyboard();
