@@ -322,9 +322,9 @@ namespace TalviDex
             bool successfulMapping = false;
 
             // this is getting the currentState (x360) of the pad
+            UpdatePadState();
             if (CurrentState.IsConnected) 
             {
-                UpdatePadState();
                 // this is checking the mapping of this shit...
                 foreach (Buttons[] buttonList in buttonMapping.Keys)
                 {

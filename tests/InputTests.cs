@@ -35,6 +35,13 @@ namespace TalviDex.Tests
             GamePad.SetState(PlayerIndex.Two, new GamePadState(true, Buttons.LeftShoulder | Buttons.RightShoulder));
             Assert.True(pad.UpdateInput());
             Assert.Equal(1, fired);
+
+            // Unplugged once and plugged back in, the pad is read again.
+            GamePad.SetState(PlayerIndex.Two, new GamePadState(false, 0));
+            Assert.False(pad.UpdateInput());
+            GamePad.SetState(PlayerIndex.Two, new GamePadState(true, Buttons.LeftShoulder | Buttons.RightShoulder));
+            Assert.True(pad.UpdateInput());
+            Assert.Equal(2, fired);
         }
 
         [Fact]
