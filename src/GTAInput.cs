@@ -44,7 +44,7 @@ namespace TalviDex
         public bool LoadKeys( IniFile iniFile,params KeyValuePair<string, InputDelegate>[] keys )
         {
             // Any bad entry stops the load at once. Entries added before it stay in keyMapping and
-            // keyDownMap, because only the exception paths clear keyMapping.
+            // keyDownMap, because only the exception paths clear them.
             Keys key;
             try
             {   //foreach input pair e [key] & [value]
@@ -67,15 +67,17 @@ namespace TalviDex
             catch( NullReferenceException )
             {
                 GTA.Game.Console.Print("Check iniFile for valid keyboard controls");
-                // Only keyMapping is cleared here; keyDownMap keeps the flags for keys added
-                // before the failure, so isKeysDown can still see them.
+                // Both maps are cleared, so a later load does not meet the keys added before the
+                // failure.
                 keyMapping.Clear();
+                keyDownMap.Clear();
                 return false;
             }
             catch( System.ArgumentException )
             {
                 GTA.Game.Console.Print("Check iniFile for valid keyboard controls OR check you are not passing the same key");
                 keyMapping.Clear();
+                keyDownMap.Clear();
                 return false;
             }
             return true;

@@ -85,6 +85,14 @@ namespace TalviDex.Tests
             GTAKeyboard keyboard = new GTAKeyboard();
             Assert.False(keyboard.LoadKeys(Action("A"), Action("a")));
             Assert.Empty(keyboard.KeyMapping);
+
+            // A load that failed on a twice-bound key can be retried once the ini is put right.
+            ini.IniWriteValue("Controls-Keyboard", "Swing", "F");
+            ini.IniWriteValue("Controls-Keyboard", "Other", "f");
+            keyboard = new GTAKeyboard();
+            Assert.False(keyboard.LoadKeys(ini, Action("Swing"), Action("Other")));
+            ini.IniWriteValue("Controls-Keyboard", "Other", "G");
+            Assert.True(keyboard.LoadKeys(ini, Action("Swing"), Action("Other")));
         }
     }
 }
