@@ -59,48 +59,43 @@ namespace TalviDex
             String scriptPath = Filename.Remove(endPathStrLoc);
             IniFile iniset = new IniFile(scriptPath + @"\BikeNBat.ini");
 
-            bool tempVariableBool = false;
-
             // Any missing or unreadable setting aborts loading, and the constructor then never
             // attaches the tick handlers.
-            if (!iniset.GetValueFromIni(ref tempVariableBool, "Settings", "DisableCinematicAndHeadLightButton"))
+            if (!iniset.GetValueFromIni(ref swingBat.disableCiniAndHL, "Settings", "DisableCinematicAndHeadLightButton"))
                 {
                     return false;
                 }
-            swingBat.disableCiniAndHL = tempVariableBool;
 
-            if (!iniset.GetValueFromIni(ref tempVariableBool, "Settings", "UseSetStrength"))
+            if (!iniset.GetValueFromIni(ref swingBat.useSetStrength, "Settings", "UseSetStrength"))
                 {
                     return false;
                 }
-            swingBat.useSetStrength = tempVariableBool;
 
-            if (!iniset.GetValueFromIni(ref tempVariableBool, "Settings", "SetPedsOnFire"))
+            if (!iniset.GetValueFromIni(ref swingBat.setPedsOnFire, "Settings", "SetPedsOnFire"))
                 {
                     return false;
                 }
-            swingBat.setPedsOnFire = tempVariableBool;
 
             //----------------------------------
             // SET TIMING AND CONTROLLER BUTTONS
             //----------------------------------
-            int tempVariableInt = 0;
+            int timeToCharge = 0;
 
-            if (!iniset.GetValueFromIni(ref tempVariableInt, "Settings", "TimeToCharge"))
+            if (!iniset.GetValueFromIni(ref timeToCharge, "Settings", "TimeToCharge"))
                 {
                     return false;
                 }
 
-            int tempVariableIntTwo = 0;
+            int timeToSetOnFire = 0;
 
-            if (!iniset.GetValueFromIni(ref tempVariableIntTwo, "Settings", "TimeToSetOnFire"))
+            if (!iniset.GetValueFromIni(ref timeToSetOnFire, "Settings", "TimeToSetOnFire"))
                 {
                     return false;
                 }
 
             // TimeToSetOnFire is added to the charge time by SetTiming, e.g. 1500 and 3500 set
             // fire at 5000 ms held.
-            swingBat.SetTiming(tempVariableInt, tempVariableIntTwo);
+            swingBat.SetTiming(timeToCharge, timeToSetOnFire);
 
             if (!pad.LoadButtons(iniset, new KeyValuePair<string, InputDelegate>("SwingRight", swingBat.SwingRight),
                 new KeyValuePair<string, InputDelegate>("SwingLeft", swingBat.SwingLeft)))
