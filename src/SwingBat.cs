@@ -31,7 +31,7 @@ namespace TalviDex
         string swing;
         string currentAnim = "";
         private ArrayList dontHitAgain;
-        private int fireEffectIDOne = FAILEDMSG;
+        private int fireEffectID = FAILEDMSG;
         public bool useSetStrength;
         public bool disableCiniAndHL;
         public bool setPedsOnFire;
@@ -206,14 +206,14 @@ namespace TalviDex
             return (int)AnimStyle.Failed;
         }
 
-        private string drawBackBat(string direction, int timeElasped)
+        private string drawBackBat(string direction, int timeElapsed)
         {
 
             // Animation names are built as style number + clip + direction, e.g. style 2, "l"
             // gives "2_bat_attack_intro_l".
             string batAnim = bikeAnimNum + batAttackIntro + direction;
 
-            if (timeElasped < timeToCharge)
+            if (timeElapsed < timeToCharge)
             {
                 createBaseballBat(this.ped, direction);
                 batAnim = bikeAnimNum + batAttackIntro + direction;
@@ -221,13 +221,13 @@ namespace TalviDex
             else
             {
                 batAnim = bikeAnimNum + batPowerAttackIntro + direction;
-                // The fire effect starts only once per swing, because fireEffectIDOne is reset to
+                // The fire effect starts only once per swing, because fireEffectID is reset to
                 // -1 only in clearSwingData.
-                if (timeElasped > timeToSetOnFire && fireEffectIDOne == FAILEDMSG && setPedsOnFire)
+                if (timeElapsed > timeToSetOnFire && fireEffectID == FAILEDMSG && setPedsOnFire)
                 {
                     // The x offset differs by direction because the bat sits in the left or the
                     // right hand.
-                    fireEffectIDOne = Function.Call<int>("START_PTFX_ON_OBJ", "fire_chopper_tail", bat, 0.1f, direction == "l" ? 0.0f : 0.01f, 0.5f, 0f, 0f, 0f, 0.15f);
+                    fireEffectID = Function.Call<int>("START_PTFX_ON_OBJ", "fire_chopper_tail", bat, 0.1f, direction == "l" ? 0.0f : 0.01f, 0.5f, 0f, 0f, 0f, 0.15f);
                     SoundEvents.PlayAudioEventFromObject("MOLOTOV_WOOF_NEAR1", bat);
                 }
             }
@@ -465,8 +465,8 @@ namespace TalviDex
             ped.BlockPermanentEvents = false;
             swing = "";
 
-            Function.Call("STOP_PTFX", this.fireEffectIDOne);
-            this.fireEffectIDOne = FAILEDMSG;
+            Function.Call("STOP_PTFX", this.fireEffectID);
+            this.fireEffectID = FAILEDMSG;
         }
 
         /// <summary>
@@ -548,9 +548,9 @@ namespace TalviDex
 
             // Cross(up, forward) is perpendicular to both. Normalizing keeps the knockback size
             // set by the strength factor alone.
-            Vector3 temp = Vector3.Cross(up, forward);
-            temp.Normalize();
-            return temp;
+            Vector3 right = Vector3.Cross(up, forward);
+            right.Normalize();
+            return right;
         }
     }
 }
