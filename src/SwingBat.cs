@@ -326,7 +326,7 @@ namespace TalviDex
                         {
                             Function.Call("START_CHAR_FIRE", p);
                         }
-                        Function.Call("TRIGGER_PTFX", "blood_melee_blunt", (float)bat.Position.X, (float)bat.Position.Y, (float)bat.Position.Z, 0f, 0f, 0f, 1f);
+                        Function.Call("TRIGGER_PTFX", "blood_melee_blunt", bat.Position.X, bat.Position.Y, bat.Position.Z, 0f, 0f, 0f, 1f);
                         SoundEvents.PlayAudioEventFromObject("BASEBALLBAT_TO_FACE", bat);
                     }
                 }
@@ -356,7 +356,7 @@ namespace TalviDex
                             v.EngineHealth -= (chargerTimer.ElapsedTime / 10);
                         }
 
-                        Function.Call("TRIGGER_PTFX", "break_sparks", (float)bat.Position.X, (float)bat.Position.Y, (float)bat.Position.Z, 0f, 0f, 0f, 1f);
+                        Function.Call("TRIGGER_PTFX", "break_sparks", bat.Position.X, bat.Position.Y, bat.Position.Z, 0f, 0f, 0f, 1f);
                         SoundEvents.PlayAudioEventFromVehicle("COLLISIONS_COLLISIONS_HOLLOW_METAL_PANEL_2_1", v);
 
                         // Next(4) picks among smashing a window, opening a door, breaking a door,
