@@ -207,32 +207,32 @@ namespace TalviDex
             switch(portToConnect)
             {
                 case 1:
-                    GamePadState localizedGPState = GamePad.GetState(PlayerIndex.One);
-                    if(localizedGPState.IsConnected)
+                    GamePadState padState = GamePad.GetState(PlayerIndex.One);
+                    if(padState.IsConnected)
                     {
                         currentState = GamePad.GetState(PlayerIndex.One);
                         connectedPort = portToConnect;
                     }
                     break;
                 case 2:
-                    localizedGPState = GamePad.GetState(PlayerIndex.Two);
-                    if(localizedGPState.IsConnected)
+                    padState = GamePad.GetState(PlayerIndex.Two);
+                    if(padState.IsConnected)
                     {
                         currentState = GamePad.GetState(PlayerIndex.Two);
                         connectedPort = portToConnect;
                     }
                     break;
                 case 3:
-                    localizedGPState = GamePad.GetState(PlayerIndex.Three);
-                    if(localizedGPState.IsConnected)
+                    padState = GamePad.GetState(PlayerIndex.Three);
+                    if(padState.IsConnected)
                     {
                         currentState = GamePad.GetState(PlayerIndex.Three);
                         connectedPort = portToConnect;
                     }
                     break;
                 case 4:
-                    localizedGPState = GamePad.GetState(PlayerIndex.Four);
-                    if(localizedGPState.IsConnected)
+                    padState = GamePad.GetState(PlayerIndex.Four);
+                    if(padState.IsConnected)
                     {
                         currentState = GamePad.GetState(PlayerIndex.Four);
                         connectedPort = portToConnect;
@@ -254,19 +254,19 @@ namespace TalviDex
         {
             // Stops at the first combination that has an unknown button. Bindings added before it
             // stay in buttonMapping.
-            Buttons[] button;
+            Buttons[] buttonCombo;
             int iteration = 0;
             foreach( KeyValuePair<string, InputDelegate> e in buttons)
             {
                 // set ( via Buttons[] ) the return of a parsing of the data ... (I think)
-                button = controllerParser.MapButtons( settings,"Controls-XBOX360", e.Key );
-                for (iteration = 0; iteration < button.Length; iteration++)
+                buttonCombo = controllerParser.MapButtons( settings,"Controls-XBOX360", e.Key );
+                for (iteration = 0; iteration < buttonCombo.Length; iteration++)
 			    {
-                   if(!controllerParser.CheckButtonIsValid(button[iteration]))
+                   if(!controllerParser.CheckButtonIsValid(buttonCombo[iteration]))
                         return false;
 			    }
                 // add the parsing of 'whatever 360 stuff' (controller Buttons as shit) and delegate assigned to that, into buttonMapping
-                buttonMapping.Add( button, e.Value );
+                buttonMapping.Add( buttonCombo, e.Value );
             }
             return true;
         }
@@ -335,11 +335,11 @@ namespace TalviDex
                     successfulMapping = false;
 
                     //of the things... it looks like it says "check current state of the key in question"?
-                    foreach (Buttons key in buttonList)
-                    {   // I believe this is... examining the CurrentState in terms of X360 pad status of the key "key" made above
+                    foreach (Buttons button in buttonList)
+                    {   // I believe this is... examining the CurrentState in terms of X360 pad status of the button "button" made above
                         // A single released button fails the whole combination. An empty button
                         // array never sets the flag, so it never fires.
-                        if (CurrentState.IsButtonDown(key))
+                        if (CurrentState.IsButtonDown(button))
                         {
                             successfulMapping = true;
                         }
