@@ -240,9 +240,6 @@ namespace TalviDex
                     break;
                 default:
                     GTA.Game.Console.Print("X360Pad : Port "+portToConnect.ToString()+" is not Connected");
-                    // This changes only the local parameter; connectedPort is already -1 from its
-                    // initializer.
-                    portToConnect = -1;
                     break;
             }
             
