@@ -181,8 +181,7 @@ namespace TalviDex
                 // value with modifier bits set. An unknown name throws ArgumentException or
                 // FormatException, caught below; a null input throws NullReferenceException to
                 // the caller.
-                object o = kc.ConvertFromString( potentialKey );
-                key = (Keys)o;
+                key = (Keys)kc.ConvertFromString( potentialKey );
             }
             catch(Exception e) when (e is NotSupportedException || e is ArgumentException || e is FormatException)
             {
@@ -208,8 +207,7 @@ namespace TalviDex
         {
             // There is no trimming or filtering of empty parts. For "A,,B" the middle entry is "",
             // which later fails button validation.
-            string[] returnArray = potentialCombo.Split( new char[]{ ',' } );
-            return returnArray;
+            return potentialCombo.Split( new char[]{ ',' } );
         }
     }
 }
