@@ -32,7 +32,7 @@ namespace TalviDex
             StringBuilder temp = new StringBuilder( 255 );
             // The return value, the number of characters copied, is not used. Values longer than
             // 254 characters are cut short, and a missing key gives the default "".
-            int index = GetPrivateProfileString( Section, Key, "", temp, 255, path );
+            GetPrivateProfileString( Section, Key, "", temp, 255, path );
 
             return temp.ToString();
         }
